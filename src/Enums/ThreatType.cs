@@ -1,0 +1,14 @@
+namespace AntiLoggerGlobal.Enums
+{
+    /// <summary>
+    /// Category of a detected threat.
+    /// </summary>
+    public enum ThreatType
+    {
+        None,
+        KeyLogger,
+        ClipboardMonitor,
+        Extension,
+        Others
+    }
+}
