@@ -1,6 +1,7 @@
 using AntiLoggerGlobal.Enums;
 using AntiLoggerGlobal.Helper;
 using AntiLoggerGlobal.Models;
+using System.Diagnostics;
 using System.Text.Json;
 using System.Windows;
 using Xunit;
@@ -30,6 +31,19 @@ namespace AntiLoggerGlobal.Tests
 
             Assert.False(helper.BlockEntry(new ThreatEntry { Name = "b.exe", Path = Path.Combine(this.Folder, "b.exe") }));
             Assert.Single(helper.GetBlockedEntries());
+        }
+
+        [Fact]
+        public void BlockEntryStopsRunningProgram()
+        {
+            string path = Path.Combine(this.Folder, "sleep");
+            File.Copy("/bin/sleep", path);
+            var process = Process.Start(path, "30");
+
+            Assert.True(new BlocklistHelper(this.AppInfo, this.Log).BlockEntry(new ThreatEntry { Name = process.ProcessName, Path = path, Process = process }));
+            Assert.True(process.WaitForExit(5000));
+            Assert.False(File.Exists(path));
+            Assert.True(File.Exists(path + ".antilogger.blocked"));
         }
 
         [Fact]

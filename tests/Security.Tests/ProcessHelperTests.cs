@@ -20,6 +20,16 @@ namespace AntiLoggerGlobal.Tests
         }
 
         [Fact]
+        public void IsAccessibleOnlyWhileProcessRuns()
+        {
+            Assert.True(ProcessHelper.IsAccessible(Process.GetCurrentProcess()));
+
+            var process = Process.Start("true");
+            process.WaitForExit();
+            Assert.False(ProcessHelper.IsAccessible(process));
+        }
+
+        [Fact]
         public void PeriodicProcessViolations()
         {
             var helper = new ProcessHelper(this.AppInfo, this.Log);
