@@ -25,8 +25,7 @@ namespace AntiLoggerGlobal.Helper
         private IAbLog log;
 
         /// <summary>
-        /// Loaded once in the constructor; BlockEntry and UnblockEntry rewrite the file but never
-        /// refresh this list, so it goes stale until GetBlockedEntries is called again.
+        /// Loaded in the constructor; BlockEntry and UnblockEntry set it to the list they write.
         /// </summary>
         public List<BlockedEntry> BlockedEntries { get; set; }
 
@@ -105,6 +104,7 @@ namespace AntiLoggerGlobal.Helper
                 }
 
                 SerializationHelper.JsonSerializeToFile(currentList, Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename));
+                this.BlockedEntries = currentList;
             }
 
             // Success means the renamed file exists on disk, not that the list was saved.
@@ -118,7 +118,7 @@ namespace AntiLoggerGlobal.Helper
         /// <returns>true = successfull, false = failed</returns>
         public bool UnblockEntry(BlockedEntry entry)
         {
-            // Looks up the in-memory list from construction, so an entry blocked after this helper
+            // Looks up the in-memory list, so an entry blocked by another instance after this helper
             // was created is not found here.
             BlockedEntry? neededEntry = this.BlockedEntries.Find(x => x.Path.Equals(entry.Path, StringComparison.OrdinalIgnoreCase));
             if (neededEntry != null)
@@ -152,6 +152,7 @@ namespace AntiLoggerGlobal.Helper
                 }
 
                 SerializationHelper.JsonSerializeToFile(currentList, Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename));
+                this.BlockedEntries = currentList;
             }
 
             // Success means the original path exists again after the rename back.
@@ -205,7 +206,7 @@ namespace AntiLoggerGlobal.Helper
 
                             BlockedEntry oldBlockedEntry = new BlockedEntry(new ThreatEntry()
                             {
-                                Name = Path.GetFileName(oldResultValue).Substring(0, Path.GetFileName(oldResultValue).Length - BlockedFileExtension.Length),
+                                Name = Path.GetFileName(oldResultValue).Substring(0, Path.GetFileName(oldResultValue).Length - BlockedFileExtension.Length - 1),
                                 Path = oldResultValue,
                                 Description = (string)Application.Current.Resources["AntiLoggerGlobal.Threat.Old.Description"]
                             });

@@ -50,12 +50,10 @@ namespace AntiLoggerGlobal.Helper
             }
             else
             {
-                // First item ever: the file is created with this entry, but false is returned
-                // although it was added.
                 entry.Status = ThreatStatus.IsIgnored;
                 SaveList(new List<ThreatEntry> { entry });
 
-                return false;
+                return true;
             }
         }
 

@@ -50,12 +50,17 @@ namespace AntiLoggerGlobal.Tests
         public void UnblockEntryRenamesFileBackAndDropsIt()
         {
             var entry = this.NewFile("a.exe");
-            new BlocklistHelper(this.AppInfo, this.Log).BlockEntry(entry);
+            var helper = new BlocklistHelper(this.AppInfo, this.Log);
+            helper.BlockEntry(entry);
+            Assert.True(helper.UnblockEntry(new BlockedEntry(entry)));
+            Assert.True(File.Exists(entry.Path));
+
+            helper.BlockEntry(entry);
             var later = new BlocklistHelper(this.AppInfo, this.Log);
             Assert.True(later.UnblockEntry(new BlockedEntry(entry)));
             Assert.True(File.Exists(entry.Path));
             Assert.Empty(later.GetBlockedEntries());
-            Assert.False(later.UnblockEntry(new BlockedEntry(this.NewFile("b.exe"))));
+            Assert.False(later.UnblockEntry(new BlockedEntry(entry)));
         }
 
         [Fact]
@@ -70,7 +75,7 @@ namespace AntiLoggerGlobal.Tests
             File.WriteAllText(file, JsonSerializer.Serialize(new[] { old, Path.Combine(this.Folder, "gone.exe.antilogger.blocked") }));
 
             var migrated = Assert.Single(new BlocklistHelper(this.AppInfo, this.Log).GetBlockedEntries());
-            Assert.Equal((old, "blocked before"), (migrated.Path, migrated.Description));
+            Assert.Equal(("a.exe", old, "blocked before"), (migrated.Name, migrated.Path, migrated.Description));
             Assert.True(File.Exists(file + ".old"));
         }
 

@@ -22,5 +22,14 @@ namespace AntiLoggerGlobal.Tests
             Assert.True(helper.RemoveItem(this.entry));
             Assert.False(helper.RemoveItem(this.entry));
         }
+
+        [Fact]
+        public void AddItemCreatesListWithFirstEntry()
+        {
+            var helper = new IgnorelistHelper(this.AppInfo, this.Log);
+
+            Assert.True(helper.AddItem(this.entry));
+            Assert.Equal("a.exe", Assert.Single(helper.GetList()).Name);
+        }
     }
 }
