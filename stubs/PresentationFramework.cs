@@ -6,7 +6,7 @@ namespace System.Windows
     public class Application
     {
         /// <summary>
-        /// The Application the program created last, as WPF's one per program.
+        /// Set by the constructor to the program's Application, as in WPF.
         /// </summary>
         public static Application Current { get; private set; } = null!;
 
