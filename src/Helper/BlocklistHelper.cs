@@ -64,10 +64,11 @@ namespace AntiLoggerGlobal.Helper
                 // kill related process
                 if (!entry.Process.HasExited)
                 {
-                    // The kill must come before the rename, because a running executable's file is
-                    // normally locked and File.Move would fail.
+                    // The process must have exited before the rename, because a running executable's
+                    // file is normally locked and File.Move would fail; Kill does not wait for that.
                     entry.Process.Kill();
                     this.log.Info("The service " + entry.Process.ProcessName + " has been stopped by AntiLogger in order to block it.");
+                    entry.Process.WaitForExit();
                 }
             }
 
@@ -123,9 +124,12 @@ namespace AntiLoggerGlobal.Helper
             BlockedEntry? neededEntry = this.BlockedEntries.Find(x => x.Path.Equals(entry.Path, StringComparison.OrdinalIgnoreCase));
             if (neededEntry != null)
             {
-                // The rename result is ignored; the entry is removed from the file even if the
-                // rename failed, and the return value below is what reports it.
-                this.RemoveFileExtension(neededEntry);
+                // A failed rename keeps the entry while its blocked file is still there to restore.
+                if (!this.RemoveFileExtension(neededEntry) && File.Exists(neededEntry.BlockedFilename))
+                {
+                    return false;
+                }
+
                 this.log.Info("Unblocked " + entry.Name + " successful.");
             }
             else
@@ -182,6 +186,12 @@ namespace AntiLoggerGlobal.Helper
                 SerializationHelper.JsonSerializeToFile(new List<BlockedEntry>(), Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename));
                 return new List<BlockedEntry>();
             }
+            catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+            {
+                // The file is there but cannot be read now, e.g. locked: it is left as it is.
+                this.log.Error(e.Message);
+                return new List<BlockedEntry>();
+            }
             catch (Exception e)
             {
                 this.log.Error("Found old corrupt data. Will handle this now");
@@ -235,10 +245,11 @@ namespace AntiLoggerGlobal.Helper
                     // Renaming the old blocked.json file, so it will not be used in next application start
                     File.Move(
                         Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename),
-                        Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename) + ".old");
+                        Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename) + ".old",
+                        true);
 
                     // writing new entries into blocked.json
-                    SerializationHelper.JsonSerializeToFile(newResult, Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename));
+                    SerializationHelper.JsonSerializeToFile(result, Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(this.appInfo), BlockFilename));
                 }
             }
 

@@ -38,7 +38,10 @@ namespace AntiLoggerGlobal.Helper
                 {
                     ignoreList.Add(entry);
                     entry.Status = ThreatStatus.IsIgnored;
-                    SaveList(ignoreList);
+                    if (!SaveList(ignoreList))
+                    {
+                        return false;
+                    }
 
                     _log.Info($"Added {entry.Name} to ignorelist.");
                     return true;
@@ -51,9 +54,7 @@ namespace AntiLoggerGlobal.Helper
             else
             {
                 entry.Status = ThreatStatus.IsIgnored;
-                SaveList(new List<ThreatEntry> { entry });
-
-                return true;
+                return SaveList(new List<ThreatEntry> { entry });
             }
         }
 
@@ -85,7 +86,10 @@ namespace AntiLoggerGlobal.Helper
                     _log.Info("Intended entry name has been found in the json file");
 
                     unignorelist.Remove(neededEntry);
-                    SaveList(unignorelist);
+                    if (!SaveList(unignorelist))
+                    {
+                        return false;
+                    }
 
                     _log.Info($"Removed {entry.Name} from ignorelist.");
                     return true;
@@ -118,18 +122,18 @@ namespace AntiLoggerGlobal.Helper
             }
         }
 
-        private void SaveList(List<ThreatEntry> ignoreList)
+        private bool SaveList(List<ThreatEntry> ignoreList)
         {
             try
             {
                 SerializationHelper.JsonSerializeToFile(ignoreList, _filePath);
                 _log.Info("Ignorelist updated successfully");
+                return true;
             }
             catch (Exception ex)
             {
-                // Save failures are logged and swallowed, so callers such as AddItem still return
-                // true.
                 _log.Error("Ignorelist cannot be updated", ex);
+                return false;
             }
         }
     }

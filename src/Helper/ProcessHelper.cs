@@ -48,8 +48,7 @@ namespace AntiLoggerGlobal.Helper
                 return true;
             }
 
-            // When OpenProcess fails, reading MainModule is attempted, but the method returns
-            // false either way.
+            // When OpenProcess fails, the process still counts as accessible if its MainModule can be read.
             try
             {
                 var fileName = process.MainModule!.FileName;
@@ -60,7 +59,7 @@ namespace AntiLoggerGlobal.Helper
                 return false;
             }
 
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -221,7 +220,8 @@ namespace AntiLoggerGlobal.Helper
                 this.log.Error("ProcessViolationEntries are not available. An empty is created.");
                 this.log.Error(e.Message);
 
-                SaveList(new List<ProcessViolationEntry>());
+                if (!File.Exists(this.filePath))
+                    SaveList(new List<ProcessViolationEntry>());
 
                 return new List<ProcessViolationEntry>();
             }

@@ -77,6 +77,9 @@ namespace AntiLoggerGlobal.Tests
             var migrated = Assert.Single(new BlocklistHelper(this.AppInfo, this.Log).GetBlockedEntries());
             Assert.Equal(("a.exe", old, "blocked before"), (migrated.Name, migrated.Path, migrated.Description));
             Assert.True(File.Exists(file + ".old"));
+
+            File.WriteAllText(file, "x");
+            Assert.True(new BlocklistHelper(this.AppInfo, this.Log).BlockEntry(this.NewFile("b.exe")));
         }
 
         [Fact]
