@@ -51,8 +51,8 @@ namespace AntiLoggerGlobal.Helper
             // When OpenProcess fails, the process still counts as accessible if its MainModule can be read.
             try
             {
-                var fileName = process.MainModule!.FileName;
-                var baseAddress = process.MainModule.BaseAddress;
+                _ = process.MainModule!.FileName;
+                _ = process.MainModule.BaseAddress;
             }
             catch
             {
